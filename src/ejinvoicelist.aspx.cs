@@ -331,7 +331,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             {
                 script = "alert('Error " + exc.Message.Replace("'", "") + "');";
             }
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name", script, true);
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name_alert", script, true);
         }
     }
 
@@ -410,7 +410,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             {
                 script = "alert('Please check your information.');";
             }
-            ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name", script, true);
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "script_ref_name_alert", script, true);
             return;
         }
 

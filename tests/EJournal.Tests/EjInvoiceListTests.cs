@@ -151,4 +151,12 @@ public class EjInvoiceListTests : IClassFixture<DataSet>
         Assert.Contains($"byID('year3').selectedIndex = {year} ; byID('month3').selectedIndex = 2; byID('day3').selectedIndex = 5; "
             + $"byID('year4').selectedIndex = {year + 1} ; byID('month4').selectedIndex = 11; byID('day4').selectedIndex = 20;", page.StartupScript());
     }
+
+    [Fact]
+    public void ABlankStartDayAnswersWithTheErrorAlertBesideTheDateScriptAndNoRows()
+    {
+        page.CreateReport(("day3", ""));
+        Assert.Matches(@"byID\('day4'\)\.selectedIndex = 31; .*alert\('เกิดข้อผิดพลาด", page.StartupScript());
+        Assert.Empty(page.Rows());
+    }
 }
