@@ -34,6 +34,10 @@
             month.selectedIndex = today.getMonth();
             year.selectedIndex = 8;
         }
+
+        function showExportPDF() {
+            window.open('ejexportpdf.aspx');
+        }
     </script>
 </head>
 <body>

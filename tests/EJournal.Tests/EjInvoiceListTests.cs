@@ -27,8 +27,6 @@ public class PageClient
 
     public string Open() => Html = http.GetStringAsync(Url).Result;
 
-    public string Get(string url) => http.GetStringAsync(url).Result;
-
     public HttpResponseMessage GetResponse(string url) => http.GetAsync(url).Result;
 
     /// <summary>Create Report for January 2026 over All Shop, with the given fields changed.</summary>
@@ -158,5 +156,23 @@ public class EjInvoiceListTests : IClassFixture<DataSet>
         page.CreateReport(("day3", ""));
         Assert.Matches(@"byID\('day4'\)\.selectedIndex = 31; .*alert\('เกิดข้อผิดพลาด", page.StartupScript());
         Assert.Empty(page.Rows());
+    }
+
+    [Fact]
+    public void ExportPdfSendsTheReportWithThaiHeadersAndAnswersBeforeAnyReport()
+    {
+        const string export = "http://127.0.0.1:8080/ejexportpdf.aspx";
+        Assert.Equal("application/pdf", page.GetResponse(export).Content.Headers.ContentType?.MediaType);
+        page.CreateReport(("ddlShop", "3"));
+        var response = page.GetResponse(export);
+        Assert.Equal("application/pdf", response.Content.Headers.ContentType?.MediaType);
+        var file = Path.GetTempFileName();
+        File.WriteAllBytes(file, response.Content.ReadAsByteArrayAsync().Result);
+        var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", $"-layout {file} -") { RedirectStandardOutput = true })!;
+        var text = pdftotext.StandardOutput.ReadToEnd();
+        Assert.Matches("เลขที่ใบเสร็จ +วันที่ออกใบเสร็จ +ราคารวม +ส่วนลด +ยอดสุทธิ +ใบกำกับภาษีเต็มรูป +จำนวนครั้งพิมพ์ซ้ำ", text);
+        Assert.Matches(@"R0001 +10-01-2026 +300\.00 +0\.00 +300\.00 +FT012026/000007 +1", text);
+        Assert.Contains("R0002", text);
+        Assert.Contains("R0003", text);
     }
 }
