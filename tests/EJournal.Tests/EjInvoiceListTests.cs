@@ -91,13 +91,6 @@ public class EjInvoiceListTests : IClassFixture<DataSet>
     }
 
     [Fact]
-    public void CreateReportForOneShopListsOnlyThatShop()
-    {
-        page.CreateReport(("ddlShop", "3"));
-        Assert.Equal(new[] { "R0001", "R0002", "R0003" }, page.Rows().Keys);
-    }
-
-    [Fact]
     public void AReceiptWithTwoFullTaxInvoicesIsOneRowLinkingItsInvoiceAndReprints()
     {
         page.CreateReport(("ddlShop", "2"));
@@ -114,10 +107,11 @@ public class EjInvoiceListTests : IClassFixture<DataSet>
     }
 
     [Fact]
-    public void AReleaseFullTaxInvoiceShowsItsDocumentNumberLinkedOnlyWhereTheReceiptHasIt()
+    public void CreateReportForOneReleaseShopShowsItsDocumentNumbersLinkedOnlyWhereTheReceiptHasIt()
     {
         page.CreateReport(("ddlShop", "3"));
         var rows = page.Rows();
+        Assert.Equal(new[] { "R0001", "R0002", "R0003" }, rows.Keys);
         Assert.Equal("<a href=\"javascript:show('7','1','3','0','0')\">FT012026/000007</a>", rows["R0001"][5]);
         Assert.Equal("FT012026/000008", rows["R0003"][5]);
         Assert.Equal("-", rows["R0002"][5]);
