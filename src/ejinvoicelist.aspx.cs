@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Security;
@@ -47,7 +48,12 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
     {
         if (Session["StaffID"] == null)
         {
-            Session["StaffID"] = 1;
+            Session["StaffID"] = ConfigurationManager.AppSettings["DefaultStaffID"];
+        }
+        if (Session["StaffID"] == null)
+        {
+            Response.StatusCode = 403;
+            Response.End();
         }
 
         if (Session["LangID"] == null)
