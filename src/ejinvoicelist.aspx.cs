@@ -567,7 +567,6 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
                     newDT.Rows[ColAtt]["IsManualFullTax"] = clm8;
                     newDT.Rows[ColAtt]["NumberFoPrintReceipt"] = dt.Rows[i - 1]["NoOfReprintBill"].ToString();
                     newDT.Rows[ColAtt]["IsCancelForCreateFullTax"] = dt.Rows[i - 1]["IsCancelForCreateFullTax"].ToString();
-                    newDT.Rows[ColAtt]["IsManualFullTax"] = dt.Rows[i - 1]["IsManualFullTax"].ToString();
                     newDT.Rows[ColAtt]["FullTaxRefNo"] = dt.Rows[i - 1]["FullTaxReceiptNo"].ToString();
                     newDT.Rows[ColAtt]["HasFullTaxInvoice"] = dt.Rows[i - 1]["HasFullTaxInvoice"].ToString();
                     newDT.Rows[ColAtt]["FullTaxNumberFoPrintReceipt"] = dt.Rows[i - 1]["FullTaxNoOfReprintBill"].ToString();
