@@ -489,7 +489,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         DataView dv = new DataView(newDT);
         dv.Sort = "saledate ASC,ReceiptNumber ASC,fulltaxinvoiceid ASC";
 
-        dtFrist = Managedt(newDT);
+        dtFrist = Managedt(dv.ToTable());
         Session["dtFrist"] = dtFrist;
 
         GridView1.DataSource = (DataTable)Session["dtFrist"];
