@@ -499,14 +499,12 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
     private DataTable Managedt(DataTable dt)
     {
         DataTable newDT = new DataTable();
-        dt.NewRow();
 
         if (dt.Rows.Count > 0)
         {
-            DataTable dtTemp = new DataTable();
-            string first = "";
+            string fullTaxNo = "";
             string fulltaxinvoiceid = "";
-            string clm8 = "";
+            string isManualFullTax = "";
 
             newDT.Columns.Add("Transactionid");
             newDT.Columns.Add("Computerid");
@@ -539,17 +537,17 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             {
                 if (dt.Rows[i]["TransactionID"].ToString().Equals(newDT.Rows[ColAtt]["Transactionid"].ToString()))
                 {
-                    if (first == "")
+                    if (fullTaxNo == "")
                     {
-                        first += dt.Rows[i]["FullTaxNo"].ToString();
+                        fullTaxNo += dt.Rows[i]["FullTaxNo"].ToString();
                         fulltaxinvoiceid += dt.Rows[i]["fulltaxinvoiceid"].ToString();
-                        clm8 += dt.Rows[i]["IsManualFullTax"].ToString();
+                        isManualFullTax += dt.Rows[i]["IsManualFullTax"].ToString();
                     }
                     else
                     {
-                        first += ", " + dt.Rows[i]["FullTaxNo"].ToString();
+                        fullTaxNo += ", " + dt.Rows[i]["FullTaxNo"].ToString();
                         fulltaxinvoiceid += ", " + dt.Rows[i]["fulltaxinvoiceid"].ToString();
-                        clm8 += ", " + dt.Rows[i]["IsManualFullTax"].ToString();
+                        isManualFullTax += ", " + dt.Rows[i]["IsManualFullTax"].ToString();
                     }
 
                 }
@@ -562,9 +560,9 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
                     newDT.Rows[ColAtt]["TotalPrice"] = dt.Rows[i - 1]["TotalPrice"].ToString();
                     newDT.Rows[ColAtt]["DiscountPrice"] = dt.Rows[i - 1]["TotalDiscount"].ToString();
                     newDT.Rows[ColAtt]["NetPrice"] = dt.Rows[i - 1]["GrandTotalPrice"].ToString();
-                    newDT.Rows[ColAtt]["FullTaxNo"] = first;
+                    newDT.Rows[ColAtt]["FullTaxNo"] = fullTaxNo;
                     newDT.Rows[ColAtt]["Fulltaxinvoiceid"] = fulltaxinvoiceid;
-                    newDT.Rows[ColAtt]["IsManualFullTax"] = clm8;
+                    newDT.Rows[ColAtt]["IsManualFullTax"] = isManualFullTax;
                     newDT.Rows[ColAtt]["NumberFoPrintReceipt"] = dt.Rows[i - 1]["NoOfReprintBill"].ToString();
                     newDT.Rows[ColAtt]["IsCancelForCreateFullTax"] = dt.Rows[i - 1]["IsCancelForCreateFullTax"].ToString();
                     newDT.Rows[ColAtt]["FullTaxRefNo"] = dt.Rows[i - 1]["FullTaxReceiptNo"].ToString();
@@ -578,9 +576,9 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
                     newDT.Rows.Add(drNew);
 
                     newDT.Rows[ColAtt]["TransactionID"] = dt.Rows[i]["Transactionid"].ToString();
-                    first = dt.Rows[i]["FullTaxNo"].ToString();
+                    fullTaxNo = dt.Rows[i]["FullTaxNo"].ToString();
                     fulltaxinvoiceid = dt.Rows[i]["fulltaxinvoiceid"].ToString();
-                    clm8 = dt.Rows[i]["IsManualFullTax"].ToString();
+                    isManualFullTax = dt.Rows[i]["IsManualFullTax"].ToString();
 
                 }
             }
@@ -592,9 +590,9 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             newDT.Rows[ColAtt]["TotalPrice"] = dt.Rows[dt.Rows.Count - 1]["TotalPrice"].ToString();
             newDT.Rows[ColAtt]["DiscountPrice"] = dt.Rows[dt.Rows.Count - 1]["TotalDiscount"].ToString();
             newDT.Rows[ColAtt]["NetPrice"] = dt.Rows[dt.Rows.Count - 1]["GrandTotalPrice"].ToString();
-            newDT.Rows[ColAtt]["FullTaxNo"] = first;
+            newDT.Rows[ColAtt]["FullTaxNo"] = fullTaxNo;
             newDT.Rows[ColAtt]["Fulltaxinvoiceid"] = fulltaxinvoiceid;
-            newDT.Rows[ColAtt]["IsManualFullTax"] = clm8;
+            newDT.Rows[ColAtt]["IsManualFullTax"] = isManualFullTax;
             newDT.Rows[ColAtt]["NumberFoPrintReceipt"] = dt.Rows[dt.Rows.Count - 1]["NoOfReprintBill"].ToString();
             newDT.Rows[ColAtt]["IsCancelForCreateFullTax"] = dt.Rows[dt.Rows.Count - 1]["IsCancelForCreateFullTax"].ToString();
             newDT.Rows[ColAtt]["FullTaxRefNo"] = dt.Rows[dt.Rows.Count - 1]["FullTaxReceiptNo"].ToString();
