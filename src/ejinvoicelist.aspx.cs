@@ -648,8 +648,8 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             e.Row.Attributes["onmouseover"] = "this.style.background = '#CCCCCC';";
             e.Row.Attributes["onmouseout"] = "this.style.background = '#FFFFFF';";
             string tmp;
-            string cl7;
-            string cl8;
+            string hasFullTaxInvoice;
+            string detailArgs;
 
             tmp = ((DataRowView)e.Row.DataItem).Row.ItemArray[0] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[1] + "','0','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[10];
             if (((DataRowView)e.Row.DataItem).Row.ItemArray[17].ToString() == "1")
@@ -658,13 +658,13 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
             }
             e.Row.Cells[0].Text = "<a href=\"javascript:show('" + tmp + "')\">" + ((DataRowView)e.Row.DataItem).Row.ItemArray[3].ToString() + "</a>";
 
-            cl7 = ((DataRowView)e.Row.DataItem).Row.ItemArray[14].ToString();
-            if (!e.Row.Cells[5].Text.Equals("&nbsp;") && cl7 == "1")
+            hasFullTaxInvoice = ((DataRowView)e.Row.DataItem).Row.ItemArray[14].ToString();
+            if (!e.Row.Cells[5].Text.Equals("&nbsp;") && hasFullTaxInvoice == "1")
             {
                 tmp = ((DataRowView)e.Row.DataItem).Row.ItemArray[11] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[16] + "','3','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[10] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[15];
                 e.Row.Cells[5].Text = "<a href=\"javascript:show('" + tmp + "')\">" + (((DataRowView)e.Row.DataItem).Row.ItemArray[13].ToString()) + "</a>";
             }
-            else if (cl7 == "0" && ((DataRowView)e.Row.DataItem).Row.ItemArray[13].ToString() != "")
+            else if (hasFullTaxInvoice == "0" && ((DataRowView)e.Row.DataItem).Row.ItemArray[13].ToString() != "")
             {
                 e.Row.Cells[5].Text = ((DataRowView)e.Row.DataItem).Row.ItemArray[13].ToString();
             }
@@ -675,8 +675,8 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
 
             if (!e.Row.Cells[6].Text.Equals("0"))
             {
-                cl8 = ((DataRowView)e.Row.DataItem).Row.ItemArray[0] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[1] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[9] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[9];
-                e.Row.Cells[6].Text = " <a href=\"javascript:showDetail('" + cl8 + "')\">" + (((DataRowView)e.Row.DataItem).Row.ItemArray[9].ToString()) + "</a>";
+                detailArgs = ((DataRowView)e.Row.DataItem).Row.ItemArray[0] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[1] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[9] + "','" + ((DataRowView)e.Row.DataItem).Row.ItemArray[9];
+                e.Row.Cells[6].Text = " <a href=\"javascript:showDetail('" + detailArgs + "')\">" + (((DataRowView)e.Row.DataItem).Row.ItemArray[9].ToString()) + "</a>";
             }
             else
             {
