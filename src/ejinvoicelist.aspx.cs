@@ -344,7 +344,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
     protected void CheckData()
     {
         string query = "";
-        string query1 = "";
+        string filter = "";
         string sFirst = "";
         string sEnd = "";
         string WhereShopID_Debug = "";
@@ -377,8 +377,8 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         dt = getDB.List(query, Coninit);
 
         //Check Location Shop For Debug
-        query1 = "PropertyValue = 1 OR PropertyValue = 5";
-        rowsDebug = dt.Select(query1);
+        filter = "PropertyValue = 1 OR PropertyValue = 5";
+        rowsDebug = dt.Select(filter);
         if (rowsDebug.GetUpperBound(0) >= 0)
         {
             for (int j = 0; j < rowsDebug.Length; j++)
@@ -392,8 +392,8 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         }
 
         //Check Location Shop For Release
-        query1 = "PropertyValue <> 1 AND PropertyValue <> 5";
-        rowsRelease = dt.Select(query1);
+        filter = "PropertyValue <> 1 AND PropertyValue <> 5";
+        rowsRelease = dt.Select(filter);
         if (rowsRelease.GetUpperBound(0) >= 0)
         {
             for (int j = 0; j < rowsRelease.Length; j++)
