@@ -365,8 +365,8 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         sEnd = ConvertNumber(Request.Form["year4"]) + "-" + string.Format("{0:00}", Convert.ToInt16(Request.Form["month4"])) + "-" + string.Format("{0:00}", Convert.ToInt16(Request.Form["day4"]));
         #endregion
 
-        string WhereQueryGetData = ckUserData(Request.Form["txtInvoiceno"].ToString().Trim(), Request.Form["txtToInvoiceno"].ToString().Trim()
-                                            , Request.Form["txtInvoiceFullno"].ToString().Trim(), Request.Form["txtToInvoiceFullno"].ToString().Trim()
+        string WhereQueryGetData = ckUserData(Request.Form["txtInvoiceno"].Trim(), Request.Form["txtToInvoiceno"].Trim()
+                                            , Request.Form["txtInvoiceFullno"].Trim(), Request.Form["txtToInvoiceFullno"].Trim()
                                             , sFirst, sEnd);
 
         // Where ShopID
@@ -492,7 +492,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         dtFrist = Managedt(dv.ToTable());
         Session["dtFrist"] = dtFrist;
 
-        GridView1.DataSource = (DataTable)Session["dtFrist"];
+        GridView1.DataSource = dtFrist;
         GridView1.DataBind();
 
     }
