@@ -73,7 +73,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
         if (!IsPostBack)
         {
             IntDdlShop(staffid); // Get Branch
-            IntDdlTypeFullTax(); // Get TpaypFullTax
+            IntDdlTypeFullTax(); // Get TypeFullTax
         }
     }
     protected void setTheme(Int32 lang)
