@@ -234,9 +234,7 @@ public class EjInvoiceList : System.Web.UI.Page, System.Web.SessionState.IRequir
     }
     private int calSetDate(int date)
     {
-        int y = System.DateTime.Now.Year;
-        int s = 8 + (date - y);
-        return s;
+        return 8 + (date - DateTime.Now.Year);
     }
 
     /// <summary>
